@@ -98,6 +98,10 @@ namespace UnityEngine
 				Console.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : ""));
 				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
 					Console.WriteLine("    " + f.Name + " = " + Format(f.GetValue(f.IsStatic ? null : c), 0));
+				// The stand-in's own read-outs, such as a renderer's material or a body's velocity.
+				foreach (PropertyInfo p in c.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+					if (p.DeclaringType.Assembly == typeof(Commands).Assembly && p.DeclaringType.IsSubclassOf(typeof(Behaviour)) | p.DeclaringType.IsSubclassOf(typeof(Component)) && p.DeclaringType != typeof(Behaviour) && p.Name != "material")
+						Console.WriteLine("    " + p.Name + " = " + Format(p.GetValue(c), 0));
 			}
 		}
 
