@@ -41,9 +41,8 @@ public class Drone : MonoBehaviour
             transform.parent.position = player.position + Vector3.up;
             transform.parent.Rotate(0, 10 * Time.deltaTime, 0);
         }
-        // Only a missing target reaches this branch; a target that is present but unseen leaves
-        // Firing unchanged.
-        if (attackTarget == null)
+        // A missing or unseen target stops the firing.
+        if (attackTarget == null || !canSeeTarget)
         {
             //not something to attack
             animator.SetBool("Firing", false);

@@ -776,9 +776,9 @@ public class PlayerController : Entity
 
                 motion = transform.rotation * new Vector3(sideSpeed, verticalVelocity, forwardSpeed);
 
-                // The percents range from -1 to 1 after the clamp, so this test against 100 does
-                // not hold for normal stick input.
-                motion *= (Mathf.Abs(xMovPercent) == 100 && Mathf.Abs(yMovePercent) == 100) ? .7f : 1;
+                // The percents range from -1 to 1 after the clamp; a stick pushed fully into a
+                // corner is slowed so that diagonal movement is no faster than straight movement.
+                motion *= (Mathf.Abs(xMovPercent) == 1 && Mathf.Abs(yMovePercent) == 1) ? .7f : 1;
 
                 if (!flying)
                 {
@@ -940,10 +940,19 @@ public class PlayerController : Entity
             {
                 // Carries the overflow into health: armour is negative here, so the damage it
                 // could not absorb comes off health. With armour 2 and dmg 5, armour goes to -3
-                // and health drops by 3. This path never calls Die(), so a hit that empties the
-                // armour cannot kill even if health reaches zero.
+                // and health drops by 3.
                 health += armour;
                 armour = 0;
+
+                if (health <= 0)
+                {
+                    health = 0;
+
+                    if (!dead)
+                    {
+                        Die();
+                    }
+                }
 
                 if (dmg > 0)
                 {

@@ -92,15 +92,15 @@ public class Spawner : MonoBehaviour
     }
     void Update()
     {
-        // touch keeps the last touch seen when no finger is down, so a stale Ended phase keeps
-        // re-invoking SetCanClick every frame.
+        // touch keeps the last touch seen when no finger is down, so only a touch present in this
+        // frame may scroll or schedule SetCanClick.
         if (Input.touchCount > 0)
         {
             touch = Input.touches[0];
         }
         // Must match the WaveEndBox rect drawn in OnGUI so that drags only scroll the summary.
         Rect allowableScrollArea = new Rect(Screen.width / 3, Screen.height / 6, Screen.width / 3f, Screen.height / 1.5f); //Scroll area of the wave summary
-        if (allowableScrollArea.Contains(touch.position))
+        if (Input.touchCount > 0 && allowableScrollArea.Contains(touch.position))
         {
             if (touch.phase == TouchPhase.Moved)
             {

@@ -58,6 +58,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			live = false;
+			quit = false; // a load starts the loop anew, as a fresh start of the game does
 			currentScene = name;
 			build();
 			live = true;
@@ -325,6 +326,8 @@ namespace UnityEngine
 					call.due += call.rate;
 				else
 					invokes.Remove(call);
+				if (Find(call.target.GetType(), call.method, 0) == null)
+					Debug.LogError("Trying to Invoke method: " + call.target.GetType().Name + "." + call.method + " couldn't be called.");
 				Send(call.target, call.method);
 			}
 		}
