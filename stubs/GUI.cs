@@ -15,7 +15,8 @@ namespace UnityEngine
 	{
 		public string kind, style, text;
 		public Rect? rect;
-		public override string ToString() => kind + " " + style + (string.IsNullOrEmpty(text) ? "" : " \"" + text.Replace("\n", "\\n") + "\"") + (rect.HasValue ? " " + rect : "");
+		public float alpha = 1;
+		public override string ToString() => kind + " " + style + (string.IsNullOrEmpty(text) ? "" : " \"" + text.Replace("\n", "\\n") + "\"") + (rect.HasValue ? " " + rect : "") + (alpha < 1 ? " alpha " + Vector3.Show(alpha) : "");
 	}
 
 	public class GUIStyleState
@@ -90,7 +91,7 @@ namespace UnityEngine
 
 		internal static GUIElement Record(string kind, GUIStyle style, string text, Rect? rect)
 		{
-			var e = new GUIElement { kind = kind, style = style?.name ?? "", text = text, rect = rect };
+			var e = new GUIElement { kind = kind, style = style?.name ?? "", text = text, rect = rect, alpha = color.a };
 			elements.Add(e);
 			return e;
 		}
