@@ -63,8 +63,12 @@ namespace UnityEngine
 							Console.WriteLine(e);
 						break;
 					case "inspect": Inspect(rest); break;
-					case "set": Set(w[1], w[2], string.Join(" ", w.Skip(3))); break;
-					case "call": Named(w[1]).SendMessage(w[2]); break;
+					case "set":
+						// The object's name may hold spaces: it runs up to the Component.field word.
+						int at = Array.FindIndex(w, 2, x => x.Contains('.') && char.IsLetter(x[0]));
+						Set(string.Join(" ", w[1..at]), w[at], string.Join(" ", w.Skip(at + 1)));
+						break;
+					case "call": Named(string.Join(" ", w[1..^1])).SendMessage(w[^1]); break;
 					case "quit": Application.Quit(); break;
 					default: Console.WriteLine(Help); break;
 				}
