@@ -5,7 +5,7 @@ using UnityEngine.AI;
 using UnityStandardAssets.ImageEffects;
 
 // The game's two scenes and its prefabs, built in code with the objects and values that the scene
-// files hold. Layers: 0 bugs, 8 grid slots, 9 structures, 11 troops, 12 turrets.
+// files hold. Layers: 0 bugs, 8 grid slots, 9 structures, 10 projectiles, 11 troops, 12 turrets.
 public static class Scenes
 {
 	static GUISkin skin;
@@ -24,12 +24,12 @@ public static class Scenes
 		droneFiring = Controller("Drone", "Firing", "Shoot");
 
 		bullet = Obj("Bullet");
-		Box(bullet, 0.2f, 0.2f, 0.2f, 0);
+		Box(bullet, 0.2f, 0.2f, 0.2f, 10);
 		bullet.AddComponent<Rigidbody>();
 		bullet.AddComponent<Bullet>();
 		Engine.Prefab(bullet);
 		grenade = Obj("Grenade");
-		Box(grenade, 0.3f, 0.3f, 0.3f, 0);
+		Box(grenade, 0.3f, 0.3f, 0.3f, 10);
 		grenade.AddComponent<Rigidbody>();
 		Engine.Prefab(grenade);
 		deathSound = Obj("Death Sound");

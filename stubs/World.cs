@@ -37,6 +37,12 @@ namespace UnityEngine
 			return (c - h, c + h);
 		}
 
+		internal bool Holds(Vector3 p)
+		{
+			var (min, max) = Bounds();
+			return p.x > min.x && p.x < max.x && p.y > min.y && p.y < max.y && p.z > min.z && p.z < max.z;
+		}
+
 		public Vector3 ClosestPoint(Vector3 position)
 		{
 			var (min, max) = Bounds();
@@ -104,9 +110,11 @@ namespace UnityEngine
 	}
 
 	// A body of mass 1: forces add velocity over one physics step; gravity pulls a body that is not
-	// kinematic, and the first collider its path crosses stops it with OnCollisionEnter on both.
+	// kinematic, and the first collider its path crosses stops it with OnCollisionEnter on both (as
+	// does one that holds the body's position on its first step, such as a bullet fired point-blank).
 	public class Rigidbody : Component, ITick
 	{
+		bool stepped;
 		public bool isKinematic;
 		public bool freezeRotation;
 		public Vector3 velocity;
@@ -120,7 +128,10 @@ namespace UnityEngine
 			velocity += Physics.gravity * Time.deltaTime;
 			Vector3 move = velocity * Time.deltaTime;
 			Transform root = transform.root;
-			if (Physics.Cast(transform.position, move, out RaycastHit hit, move.magnitude, c => c.transform.root != root))
+			Collider start = stepped ? null : Object.FindObjectsOfType<Collider>().FirstOrDefault(c => c.enabled && c.transform.root != root && c.Holds(transform.position));
+			stepped = true;
+			RaycastHit hit = new RaycastHit { collider = start, point = transform.position };
+			if (start != null || Physics.Cast(transform.position, move, out hit, move.magnitude, c => c.transform.root != root))
 			{
 				transform.position = hit.point;
 				velocity = Vector3.zero;
