@@ -7,7 +7,7 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None, Space, A, B, Escape, Return, Mouse0, Mouse1 }
+	public enum KeyCode { None, Space, A, B, Mouse0 }
 
 	public struct Touch
 	{

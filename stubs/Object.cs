@@ -111,8 +111,6 @@ namespace UnityEngine
 			return default;
 		}
 
-		public bool CompareTag(string t) => tag == t;
-
 		public static GameObject Find(string name) => Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 
@@ -132,12 +130,10 @@ namespace UnityEngine
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 		public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-		public bool CompareTag(string t) => gameObject.tag == t;
 
 		// Engine state that a copy must not share; Instantiate calls this on each copied component.
 		internal virtual void Copied() { }
@@ -202,8 +198,6 @@ namespace UnityEngine
 		}
 		public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
-		public static void print(object message) => Debug.Log(message);
-
 		internal override void Copied() { awoken = started = false; }
 	}
 
@@ -216,8 +210,6 @@ namespace UnityEngine
 	public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class CreateAssetMenuAttribute : Attribute
 	{

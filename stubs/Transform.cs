@@ -31,8 +31,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform p) => parent = p;
-
 		public Vector3 position
 		{
 			get => parentField == null ? localPosition : parentField.TransformPoint(localPosition);
@@ -82,8 +80,5 @@ namespace UnityEngine
 		}
 
 		public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-		public void LookAt(Transform target) => LookAt(target.position);
-
-		public void Translate(Vector3 translation) => position += rotation * translation;
 	}
 }

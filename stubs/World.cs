@@ -70,8 +70,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class BoxCollider : Collider { }
-
 	public static class Physics
 	{
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
@@ -209,7 +207,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) => parameters[name] = value;
 		public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
 		public void SetFloat(string name, float value) => parameters[name] = value;
-		public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0;
 		public void SetTrigger(string name) => triggers.Add(name);
 
 		void ITick.Tick()
@@ -319,8 +316,6 @@ namespace UnityEngine
 
 		internal override void Copied() => own = false;
 	}
-
-	public class MeshRenderer : Renderer { }
 
 	public class Gradient { }
 }
