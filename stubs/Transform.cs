@@ -18,6 +18,8 @@ namespace UnityEngine
 			get => parentField;
 			set
 			{
+				if (value == parentField)
+					return;
 				// The world pose is kept, as the engine does.
 				Vector3 p = position, s = lossyScale;
 				Quaternion r = rotation;
