@@ -104,7 +104,7 @@ namespace UnityEngine
 					Console.WriteLine("    " + f.Name + " = " + Format(f.GetValue(f.IsStatic ? null : c), 0));
 				// The stand-in's own read-outs, such as a renderer's material or a body's velocity.
 				foreach (PropertyInfo p in c.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-					if (p.DeclaringType.Assembly == typeof(Commands).Assembly && p.DeclaringType.IsSubclassOf(typeof(Behaviour)) | p.DeclaringType.IsSubclassOf(typeof(Component)) && p.DeclaringType != typeof(Behaviour) && p.Name != "material")
+					if (p.DeclaringType.IsSubclassOf(typeof(Component)) && p.DeclaringType != typeof(Behaviour) && p.Name != "material")
 						Console.WriteLine("    " + p.Name + " = " + Format(p.GetValue(c), 0));
 			}
 		}
