@@ -622,6 +622,7 @@ public class BuildPhase : MonoBehaviour
 			sellingItem = false;
 			repairingItem = false;
 			placingItem = false;
+			rotatingItem = false;
 			itemToPlace = null;
 			itemToRotate = null;
 			itemToSell = null;

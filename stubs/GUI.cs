@@ -112,8 +112,12 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text, GUIStyle style) => Pressed(Record("Button", style, text, position));
 		public static void DrawTexture(Rect position, Texture image) => DrawTexture(position, image, ScaleMode.StretchToFill);
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) => Record("DrawTexture", null, image?.name ?? "", position);
+		// While button 0 is held with the pointer on the slider, the value follows the pointer.
 		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue)
 		{
+			var pointer = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+			if (Input.GetMouseButton(0) && position.Contains(pointer))
+				value = Mathf.Lerp(topValue, bottomValue, (pointer.y - position.y) / position.height);
 			Record("VerticalSlider", null, value.ToString("0.##"), position);
 			return value;
 		}

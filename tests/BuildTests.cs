@@ -102,6 +102,10 @@ public class BuildTests : GameTest
 		// Pinch out: the gap grows from 300 to 302 px, 2 * 5 closer.
 		Run("touch 0 Began 800 540", "touch 1 Began 1100 540", "frame", "touch 0 Moved 799 540", "touch 1 Moved 1101 540", "frame");
 		Assert.Equal(30, camera.orthographicSize);
+		// The slider (GUI y 324..756 for 10..40) follows the held pointer and does not pan.
+		Run("drag 1588 700 1588 612", "frame");
+		Assert.Equal(20, camera.orthographicSize, 2);
+		Assert.Equal(new Vector3(-60, 50, -53), cam.position);
 		ShopPhase shop = Find<ShopPhase>("Build Camera");
 		Run("press Down", "frame");
 		Assert.Equal(1920 / 10.1f, shop.invScrolls[0].y, 2);
@@ -172,6 +176,18 @@ public class BuildTests : GameTest
 		Run("wait 0.2", "click 701 540");
 		Assert.True(Taken("Grid 0"));
 		Assert.Equal(1, Forts.shopStructureList[0].amountOwned);
+	}
+
+	[Fact]
+	public void ShopDuringAcceptOrRefuseLeavesAWorkingBuildScreen()
+	{
+		Start();
+		Run("press Wall", "frame", "click 960 540", "press Shop", "frame", "press Back", "frame", "frame");
+		Assert.Contains("Button Play", Screen());
+		Assert.Equal(Find("Grid 1").transform, Find("Wall(Clone)").transform.parent);
+		Run("press Wall", "frame", "click 701 540");
+		Assert.True(Taken("Grid 0"));
+		Assert.Contains("Button Accept", Screen());
 	}
 
 	[Fact]
