@@ -42,6 +42,7 @@ public static class Scenes
 		wall.AddComponent<Renderer>();
 		Structure structure = wall.AddComponent<Structure>();
 		structure.maxHealth = structure.health = 100;
+		structure.info = Item("Wall", null, ItemInfo.ItemType.Structures, 100, 0);
 		structure.troopPositions = new[] { Slot("Troop Slot 0", wall.transform, -3, 4, 0, 2), Slot("Troop Slot 1", wall.transform, 3, 4, 0, 2) };
 		structure.turretPositions = new[] { Slot("Turret Slot", wall.transform, 0, 4, 0, 2) };
 		foreach (GridPiece slot in structure.troopPositions.Concat(structure.turretPositions))
@@ -51,6 +52,7 @@ public static class Scenes
 		}
 		Engine.Prefab(wall);
 		vanguard = Troop("Vanguard", Ally.TroopType.Vanguard, 15);
+		vanguard.GetComponent<Ally>().attackRange = 30;
 		rifleman = Troop("Rifleman", Ally.TroopType.Rifleman, 0);
 		sniper = Troop("Sniper", Ally.TroopType.Sniper, 0);
 		turret = MakeTurret("Turret", Turret.TurretType.Normal);

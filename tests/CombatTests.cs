@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.AI;
 using Xunit;
 
 // Waves, enemies, allies, turrets, the drone, guns and the player, each through a round that the
@@ -158,6 +159,22 @@ public class CombatTests : GameTest
 			Run("frame");
 		}
 		Assert.Equal(before - 25, near.health);
+
+		// A Vanguard, placed as a save rebuilds it, chases a seen enemy beyond its attack range
+		// and walks back to its start when it sees none.
+		Transform grid0 = Find("Grid 0").transform;
+		Ally vanguard = Object.Instantiate(Resources.Load("Vanguard") as GameObject, grid0.position, Quaternion.identity).GetComponent<Ally>();
+		vanguard.transform.parent = grid0;
+		NavMeshAgent agent = vanguard.GetComponent<NavMeshAgent>();
+		near.agent.isStopped = true;
+		Teleport(near, -12, 60);
+		Teleport(Bugs.First(b => b != near), 100, 300);
+		Run("wait 1");
+		Assert.Equal(near.transform.position, agent.destination);
+		Assert.True(vanguard.transform.position.z > 5);
+		Teleport(near, -12, 300);
+		Run("wait 1");
+		Assert.Equal(grid0.position, agent.destination);
 	}
 
 	[Fact]

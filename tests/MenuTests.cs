@@ -136,6 +136,12 @@ public class MenuTests : GameTest
 		Assert.Equal(1, forts.shopStructureList[0].amountOwned);
 		Assert.Equal(4, Find<SavingData>("Build Camera").spawner.currentWave);
 		Assert.Equal(350, ShopPhase.dosh);
+		// The rebuilt wall carries its prefab's item info: repair charges the missing half, sale pays the price.
+		Run("wait 0.2", "set Wall(Clone) Structure.health 50", "press Repair", "frame", "click 960 540");
+		Assert.Equal(300, ShopPhase.dosh);
+		Run("press Sell", "frame", "click 960 540");
+		Assert.Equal(400, ShopPhase.dosh);
+		Assert.False(grid1.GetComponent<GridPiece>().taken);
 	}
 
 	[Fact]
