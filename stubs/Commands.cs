@@ -73,7 +73,7 @@ namespace UnityEngine
 					default: Console.WriteLine(Help); break;
 				}
 			}
-			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidOperationException)
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidOperationException || e is InvalidCastException)
 			{
 				Console.WriteLine(e.Message + "\n" + Help);
 			}

@@ -192,6 +192,9 @@ public class CombatTests : GameTest
 		ahead.health = 1000;
 		Turret turret = Find<Turret>("Turret(Clone)");
 		Run("wait 1.5");
+		// Retargets every 0.8 s, sight every 0.6 s, then the bullets fly: up to 3 s more for one to land.
+		for (int i = 0; i < 180 && ahead.health >= 1000; i++)
+			Run("frame");
 		Assert.Equal(ahead.transform, turret.attackTarget);
 		Assert.True(turret.Direction(ahead.transform.position, turret.transform) > 0.9f);
 		Assert.True(turret.currentGun.currentAmmoInMag < 50);
