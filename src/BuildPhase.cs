@@ -117,8 +117,8 @@ public class BuildPhase : MonoBehaviour
 		// if the mouse is in the right place
 		if(new Rect(Screen.width/8, 0, Screen.width/1.33f, Screen.height).Contains(Input.mousePosition) && 
 			!new Rect(Screen.width/2-Screen.width/10, 0, Screen.width/5, Screen.width/10).Contains(Input.mousePosition) &&
-			!new Rect(Screen.width/1.6f, Screen.height-Screen.height/9.5f, Screen.height/13*5.273f, Screen.height/13).Contains(Input.mousePosition) &&
-			!new Rect(Screen.width/7, Screen.height-Screen.width/15, Screen.width/6, Screen.width/6/3.558f).Contains(Input.mousePosition) &&
+			!new Rect(Screen.width/1.6f, Screen.height/9.5f-Screen.height/13, Screen.height/13*5.273f, Screen.height/13).Contains(Input.mousePosition) &&
+			!new Rect(Screen.width/7, Screen.width/15-Screen.width/6/3.558f, Screen.width/6, Screen.width/6/3.558f).Contains(Input.mousePosition) &&
 			!new Rect(Screen.width/8, Screen.height-Screen.height/40-Screen.height/8, Screen.width/6, Screen.height/8).Contains(Input.mousePosition) &&
 			!new Rect(Screen.width/8+Screen.width/1.375f-Screen.width/20, Screen.height/2-Screen.height/5f-Screen.width/20, Screen.width/20, Screen.height/2.5f + Screen.width/10).Contains(Input.mousePosition) && !zooming)
 		{
@@ -200,7 +200,8 @@ public class BuildPhase : MonoBehaviour
 			}
 			// selling an item
 			RaycastHit hit2;
-			if(sellingItem && canPress && Input.GetMouseButtonUp(0) && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit2, Mathf.Infinity, mask))
+			// An empty slot holds no Structure and has nothing to sell.
+			if(sellingItem && canPress && Input.GetMouseButtonUp(0) && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit2, Mathf.Infinity, mask) && hit2.collider.GetComponentInChildren<Structure>())
 			{
 				if(hit2.collider.GetComponent<GridPiece>())
 				{
@@ -232,7 +233,7 @@ public class BuildPhase : MonoBehaviour
 			if(repairingItem && canPress && Input.GetMouseButtonUp(0) && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit3, Mathf.Infinity, mask))
 			{
 				// Repair only reacts to a hit on the slot itself that holds a damaged structure.
-				if(hit3.collider.GetComponent<GridPiece>() && hit3.collider.GetComponentInChildren<Structure>().health < hit3.collider.GetComponentInChildren<Structure>().maxHealth)
+				if(hit3.collider.GetComponent<GridPiece>() && hit3.collider.GetComponentInChildren<Structure>() && hit3.collider.GetComponentInChildren<Structure>().health < hit3.collider.GetComponentInChildren<Structure>().maxHealth)
 				{
 					RepairItem(hit3.collider.GetComponentInChildren<Structure>());
 				}
@@ -310,7 +311,8 @@ public class BuildPhase : MonoBehaviour
 		shop.invScrolls[0] = GUILayout.BeginScrollView(shop.invScrolls[0]);
 		// Dragging a finger inside the column scrolls it at half speed and blocks presses. Presses
 		// come back 0.25 s after the finger lifts, so the end of a scroll does not pick an item.
-		if(Input.touchCount > 0)
+		// OnGUI runs for several events each frame; the touch is read in the repaint pass alone.
+		if(Input.touchCount > 0 && Event.current.type == EventType.Repaint)
 		{
 			touch = Input.touches[0];
 			if(new Rect(Screen.width/80, Screen.height/10, Screen.width/10, Screen.height/1.25f).Contains(touch.position))
@@ -346,8 +348,8 @@ public class BuildPhase : MonoBehaviour
 						if(GUILayout.Button(itemInfo.amountOwned.ToString(), itemInfo.itemName, GUILayout.Height(Screen.width/10.1f), GUILayout.Width(Screen.width/10.1f)))
 						{
 							PlayPressNoise();
-							// Pressing any item while placing cancels placement instead of
-							// switching to the other item.
+							// Pressing any item while placing cancels placement, and rotation,
+							// instead of switching to the other item.
 							if(!placingItem)
 							{
 								TurnOffGrid();
@@ -391,6 +393,7 @@ public class BuildPhase : MonoBehaviour
 								TurnOffGrid();
 								itemToPlace = new ItemInfo();
 								placingItem = false;
+								rotatingItem = false;
 							}
 						}
 					}
@@ -423,7 +426,7 @@ public class BuildPhase : MonoBehaviour
 		}
 		GUILayout.BeginArea(new Rect(Screen.width - (Screen.width/10*1.12f), Screen.height/10, Screen.width/10, Screen.height/1.25f));
 		shop.invScrolls[1] = GUILayout.BeginScrollView(shop.invScrolls[1]);
-		if(Input.touchCount > 0)
+		if(Input.touchCount > 0 && Event.current.type == EventType.Repaint)
 		{
 			touch = Input.touches[0];
 			if(new Rect(Screen.width - (Screen.width/10*1.12f), Screen.height/10, Screen.width/10, Screen.height/1.25f).Contains(touch.position))
@@ -470,6 +473,7 @@ public class BuildPhase : MonoBehaviour
 						{
 							itemToPlace = new ItemInfo();
 							placingItem = false;
+							rotatingItem = false;
 							foreach(Transform gridPos in gridPositions)
 							{
 								gridPos.GetComponent<Renderer>().enabled = false;
@@ -545,11 +549,12 @@ public class BuildPhase : MonoBehaviour
 		{
 			PlayPressNoise();
 			repairingItem = false;
-			// Sell and Repair toggle and exclude each other and placement. Switching a mode off
-			// ends this GUI pass early.
+			// Sell and Repair toggle and exclude each other, placement and rotation (the placed
+			// structure stays as it is turned). Switching a mode off ends this GUI pass early.
 			sellingItem = !sellingItem;
 			itemToPlace = new ItemInfo();
 			placingItem = false;
+			rotatingItem = false;
 			TurnOffGrid();
 			if(sellingItem)
 			{
@@ -575,6 +580,7 @@ public class BuildPhase : MonoBehaviour
 			repairingItem = !repairingItem;
 			itemToPlace = new ItemInfo();
 			placingItem = false;
+			rotatingItem = false;
 			TurnOffGrid();
 			if(repairingItem)
 			{

@@ -9,16 +9,16 @@ public class FadeGUI : MonoBehaviour
 
 	AsyncOperation ao;
 	/// <summary>
-	/// Field initialiser reads Screen.width when the component is created, so the bar length does
-	/// not follow later resolution changes.
+	/// The screen may not be read while the component is created, so Start sets the bar length.
 	/// </summary>
-	float loadBarLength = Screen.width / 1.5f;
+	float loadBarLength;
 	float loadBarProg;
 	public bool loading;
 	public Texture help;
 	float rotAngle;
 	IEnumerator Start ()
 	{
+		loadBarLength = Screen.width / 1.5f;
 		DoShadows ();
 		// Start fully black and silent, then fade picture and sound in over half a second.
 		Fade.alphaVal = 1;

@@ -91,7 +91,7 @@ public class Gun : MonoBehaviour
                 {
                     // Pitch and yaw each vary by up to bulletSpread degrees; with spread 1 and
                     // pitch 10, pitch falls between 9 and 11.
-                    Rigidbody clone = Instantiate(bullet, firePoint.position, Quaternion.Euler(Random.Range(firePoint.eulerAngles.x - bulletSpread, firePoint.eulerAngles.x + bulletSpread), Random.Range(firePoint.eulerAngles.y - bulletSpread, firePoint.eulerAngles.y + bulletSpread), firePoint.rotation.z));
+                    Rigidbody clone = Instantiate(bullet, firePoint.position, Quaternion.Euler(Random.Range(firePoint.eulerAngles.x - bulletSpread, firePoint.eulerAngles.x + bulletSpread), Random.Range(firePoint.eulerAngles.y - bulletSpread, firePoint.eulerAngles.y + bulletSpread), firePoint.eulerAngles.z));
 
                     if (clone.GetComponent<Bullet>())
                     {

@@ -413,7 +413,9 @@ public class PlayerController : Entity
                     anim.SetBool("Melee", true);
                 }
 
-                if (touch.phase == TouchPhase.Began &&
+                // OnGUI runs for several events each frame, so the toggle is read in the repaint
+                // pass alone, or one tap would switch the jetpack more than once.
+                if (touch.phase == TouchPhase.Began && Event.current.type == EventType.Repaint &&
                     new Rect(jetPackRect.x, Screen.height - jetPackRect.y - jetPackRect.height, jetPackRect.width, jetPackRect.height).Contains(touch.position))
                 {
                     flying = !flying;
@@ -836,7 +838,7 @@ public class PlayerController : Entity
 
     /// <summary>
     /// Fades the jetpack source volume linearly to goal over speed seconds, then sets it exactly to
-    /// the goal. Starting a new fade stops the old one, so the new fade begins from the current
+    /// the goal, and with end set stops the source. Starting a new fade stops the old one, so the new fade begins from the current
     /// volume.
     /// </summary>
     private IEnumerator VolumeChange(float goal, float speed, bool end)
@@ -858,9 +860,9 @@ public class PlayerController : Entity
         
         GetComponent<AudioSource>().volume = goal;
 
-        if (end && !GetComponent<AudioSource>().isPlaying)
+        if (end && GetComponent<AudioSource>().isPlaying)
         {
-            GetComponent<AudioSource>().Play();
+            GetComponent<AudioSource>().Stop();
         }
     }
 

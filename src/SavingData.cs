@@ -191,12 +191,15 @@ public class SavingData : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + boi))
         {
             // The old board is cleared and every piece marked free first, because the rebuild
-            // below only places a wall on a piece that is not taken.
+            // below only places a wall on a piece that is not taken. Destroy only acts at the end
+            // of the frame, so the old wall is also taken off its piece now, or the rebuild would
+            // put the troops and turrets on it.
             foreach (GridPiece gridPiece in gridPieces)
             {
                 if(gridPiece.transform.childCount > 0)
                 {
                     Destroy(gridPiece.transform.GetChild(0).gameObject);
+                    gridPiece.transform.GetChild(0).parent = null;
                 }
                 gridPiece.taken = false;
                 gridPiece.SetMaterial();
@@ -206,6 +209,7 @@ public class SavingData : MonoBehaviour
             StreamReader reader = new StreamReader(file);
 
             PlayerData data = JsonUtility.FromJson<PlayerData>(reader.ReadToEnd());
+            file.Close();
 
             ShopPhase.dosh = data.moneyOwned;
 
@@ -285,8 +289,6 @@ public class SavingData : MonoBehaviour
                     }
                 }
             }
-
-            file.Close();
         }
     }
 }

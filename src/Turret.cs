@@ -37,6 +37,7 @@ public class Turret : MonoBehaviour
             if (turretType != TurretType.Normal)
             {
                 element.Stop();
+                GetComponent<AudioSource>().Stop();
             }
             return;
         }

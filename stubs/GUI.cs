@@ -155,6 +155,15 @@ namespace UnityEngine
 		public static Rect GetLastRect() => GUI.recordedNow.LastOrDefault()?.rect ?? none;
 	}
 
+	public enum EventType { Layout, Repaint }
+
+	// The stand-in runs each OnGUI once a frame, and that one pass is the repaint.
+	public class Event
+	{
+		public static Event current { get; } = new Event();
+		public EventType type => EventType.Repaint;
+	}
+
 	public static class GUIUtility
 	{
 		// The GUI is not drawn, so a rotation of it changes nothing that is recorded.

@@ -55,7 +55,8 @@ public class BuildTests : GameTest
 		Forts.shopStructureList[0].price = 150;
 		ShopPhase.dosh = 70;
 		Run("press Wall", "frame", "click 960 540", "press Accept", "wait 0.3");
-		Run("press Repair", "frame", "set Wall(Clone) Structure.health 50", "click 960 540");
+		// A click on an empty slot in repair or sell mode does nothing.
+		Run("press Repair", "frame", "click 701 540", "set Wall(Clone) Structure.health 50", "click 960 540");
 		// Half health: the repair costs 150 - 150 * 0.5 = 75, more than the 70 held.
 		Structure wall = Find<Structure>("Wall(Clone)");
 		Assert.Equal(50, wall.health);
@@ -64,7 +65,7 @@ public class BuildTests : GameTest
 		Run("click 960 540");
 		Assert.Equal(100, wall.health);
 		Assert.Equal(5, ShopPhase.dosh);
-		Run("press Sell", "frame", "click 960 540");
+		Run("press Sell", "frame", "click 701 540", "click 960 540");
 		Assert.Equal(155, ShopPhase.dosh);
 		Assert.False(Taken("Grid 1"));
 		Assert.Null(Find("Wall(Clone)"));
@@ -79,6 +80,7 @@ public class BuildTests : GameTest
 		Assert.Equal(192, ShopPhase.dosh);
 		Assert.Null(Find("Wall(Clone)"));
 		Assert.False(Taken("Grid 1"));
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
 	[Fact]
@@ -188,6 +190,20 @@ public class BuildTests : GameTest
 		Run("press Wall", "frame", "click 701 540");
 		Assert.True(Taken("Grid 0"));
 		Assert.Contains("Button Accept", Screen());
+	}
+
+	// Sell, Repair or an item pressed during Accept/Refuse ends it: the wall stays as turned.
+	[Fact]
+	public void ModeChangeDuringAcceptOrRefuseKeepsThePlacedWall()
+	{
+		Start();
+		Run("press Wall", "frame", "click 960 540", "press Sell", "frame", "press Refuse", "frame");
+		Assert.True(Taken("Grid 1"));
+		Assert.False(Builder.rotatingItem);
+		Run("press Sell", "frame", "press Wall", "frame", "click 701 540", "press Rifleman", "frame", "press Refuse", "frame");
+		Assert.True(Taken("Grid 0"));
+		Assert.Equal(2, Find("Grid Pieces").GetComponentsInChildren<Structure>().Length);
+		Assert.Equal(0, Forts.shopStructureList[0].amountOwned);
 	}
 
 	[Fact]

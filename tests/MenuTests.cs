@@ -120,8 +120,13 @@ public class MenuTests : GameTest
 		Assert.True(Find<GridPiece>("Grid 1").taken);
 		Assert.Equal(1, forts.shopStructureList[0].amountOwned);
 		ShopPhase.dosh = 350;
+		Run("wait 0.2", "press Wall", "frame", "press Rifleman", "frame", "click 895 540");
 		Run("set Spawner Spawner.currentWave 4", "key Space", "frame");
 		Assert.Contains("\"moneyOwned\":350", File.ReadAllText(SaveFile("playerInfo.dat")));
+		// Loaded over the standing wall: the rebuilt wall gets the troop, the old one goes.
+		Run("key A", "frame");
+		Assert.Equal("Rifleman(Clone)", Find("Troop Slot 0").transform.GetChild(0).name);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Structure>());
 
 		Run("key B", "frame");
 		Assert.False(Find<GridPiece>("Grid 1").taken);
