@@ -7,30 +7,30 @@ public class DetailSetting : MonoBehaviour
 	/// </summary>
 	LOD[] LODs;
 	LOD[] startLOD;
-	GameObject[] LOD123;
+	GameObject[] lodObjects;
 	void Awake ()
 	{
-		// Snapshot of the original levels, restored at the start of every DoShit call so detail
+		// Snapshot of the original levels, restored at the start of every ApplyDetail call so detail
 		// changes never stack.
 		startLOD = GetComponent<LODGroup>().GetLODs ();
 		// One child object per LOD level is assumed, in the same order, so child i renders level
 		// i.
-		LOD123 = new GameObject[GetComponent<LODGroup>().GetLODs().Length];
-		for (int i = 0; i < LOD123.Length; i++)
+		lodObjects = new GameObject[GetComponent<LODGroup>().GetLODs().Length];
+		for (int i = 0; i < lodObjects.Length; i++)
 		{
-			LOD123 [i] = transform.GetChild (i).gameObject;
+			lodObjects [i] = transform.GetChild (i).gameObject;
 		}
 	}
 	void Start ()
 	{
-		DoShit ();
+		ApplyDetail ();
 	}
-	public void DoShit ()
+	public void ApplyDetail ()
 	{
 		// Re-enable the first two children before deciding, since Med and Low hide them and High
 		// must undo that.
-		LOD123 [0].SetActive (true);
-		LOD123 [1].SetActive (true);
+		lodObjects [0].SetActive (true);
+		lodObjects [1].SetActive (true);
 
 		GetComponent<LODGroup>().SetLODs (startLOD);
 
@@ -47,12 +47,12 @@ public class DetailSetting : MonoBehaviour
 			{
 				lods[i] = LODs [i];
 			}
-			LOD LOD123Height = lods [0];
+			LOD firstLOD = lods [0];
 			lods [0] = lods [1];
 			// LOD is a struct, so this changes only the copy: the second mesh takes over the first
 			// level's screen height.
-			lods [0].screenRelativeTransitionHeight = LOD123Height.screenRelativeTransitionHeight;
-			LOD123 [0].SetActive (false);
+			lods [0].screenRelativeTransitionHeight = firstLOD.screenRelativeTransitionHeight;
+			lodObjects [0].SetActive (false);
 			GetComponent<LODGroup>().SetLODs (lods);
 		}
 		else if (PlayerPrefs.GetString ("Detail") == "Low")
@@ -70,8 +70,8 @@ public class DetailSetting : MonoBehaviour
 			lods [0].screenRelativeTransitionHeight = tempLODHeight [0].screenRelativeTransitionHeight;
 			lods [1] = lods [2];
 			lods [1].screenRelativeTransitionHeight = tempLODHeight [1].screenRelativeTransitionHeight;
-			LOD123 [0].SetActive (false);
-			LOD123 [1].SetActive (false);
+			lodObjects [0].SetActive (false);
+			lodObjects [1].SetActive (false);
 			GetComponent<LODGroup>().SetLODs (lods);
 		}
 	}

@@ -102,7 +102,7 @@ public class MainMenu : MonoBehaviour
 					DetailSetting[] detailSettings = FindObjectsOfType<DetailSetting>();
 					foreach (DetailSetting detailSetting in detailSettings)
 					{
-						detailSetting.DoShit();
+						detailSetting.ApplyDetail();
 					}
 				}
 			}
@@ -115,7 +115,7 @@ public class MainMenu : MonoBehaviour
 					DetailSetting[] detailSettings = FindObjectsOfType<DetailSetting>();
 					foreach (DetailSetting detailSetting in detailSettings)
 					{
-						detailSetting.DoShit();
+						detailSetting.ApplyDetail();
 					}
 				}
 			}
@@ -128,7 +128,7 @@ public class MainMenu : MonoBehaviour
 					DetailSetting[] detailSettings = FindObjectsOfType<DetailSetting>();
 					foreach (DetailSetting detailSetting in detailSettings)
 					{
-						detailSetting.DoShit();
+						detailSetting.ApplyDetail();
 					}
 				}
 			}
@@ -141,7 +141,7 @@ public class MainMenu : MonoBehaviour
 					DetailSetting[] detailSettings = FindObjectsOfType<DetailSetting>();
 					foreach (DetailSetting detailSetting in detailSettings)
 					{
-						detailSetting.DoShit();
+						detailSetting.ApplyDetail();
 					}
 				}
 			}
@@ -155,7 +155,7 @@ public class MainMenu : MonoBehaviour
 					DetailSetting[] detailSettings = FindObjectsOfType<DetailSetting>();
 					foreach (DetailSetting detailSetting in detailSettings)
 					{
-						detailSetting.DoShit();
+						detailSetting.ApplyDetail();
 					}
 				}
 			}
@@ -168,7 +168,7 @@ public class MainMenu : MonoBehaviour
 					DetailSetting[] detailSettings = FindObjectsOfType<DetailSetting>();
 					foreach (DetailSetting detailSetting in detailSettings)
 					{
-						detailSetting.DoShit();
+						detailSetting.ApplyDetail();
 					}
 				}
 			}

@@ -103,7 +103,7 @@ public class Pause : MonoBehaviour {
 				DetailSetting[] allDetails = FindObjectsOfType<DetailSetting>();
 
 				foreach (DetailSetting thisDetail in allDetails){
-					thisDetail.DoShit();
+					thisDetail.ApplyDetail();
 				}
 				}
 				} else {
@@ -114,7 +114,7 @@ public class Pause : MonoBehaviour {
 						DetailSetting[] allDetails = FindObjectsOfType<DetailSetting>();
 						
 						foreach (DetailSetting thisDetail in allDetails){
-							thisDetail.DoShit();
+							thisDetail.ApplyDetail();
 						}
 					}
 				}
@@ -127,7 +127,7 @@ public class Pause : MonoBehaviour {
 						DetailSetting[] allDetails = FindObjectsOfType<DetailSetting>();
 						
 						foreach (DetailSetting thisDetail in allDetails){
-							thisDetail.DoShit();
+							thisDetail.ApplyDetail();
 						}
 					}
 				} else {
@@ -136,7 +136,7 @@ public class Pause : MonoBehaviour {
 						DetailSetting[] allDetails = FindObjectsOfType<DetailSetting>();
 						
 						foreach (DetailSetting thisDetail in allDetails){
-							thisDetail.DoShit();
+							thisDetail.ApplyDetail();
 						}
 					}
 				}
@@ -150,7 +150,7 @@ public class Pause : MonoBehaviour {
 						DetailSetting[] allDetails = FindObjectsOfType<DetailSetting>();
 						
 						foreach (DetailSetting thisDetail in allDetails){
-							thisDetail.DoShit();
+							thisDetail.ApplyDetail();
 						}
 					
 					}
@@ -163,7 +163,7 @@ public class Pause : MonoBehaviour {
 						DetailSetting[] allDetails = FindObjectsOfType<DetailSetting>();
 						
 						foreach (DetailSetting thisDetail in allDetails){
-							thisDetail.DoShit();
+							thisDetail.ApplyDetail();
 						}
 					}
 					}
