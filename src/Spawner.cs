@@ -120,18 +120,18 @@ public class Spawner : MonoBehaviour
         GUI.depth = -1;
         // The IsInvoking check stops the two-second delayed switch to the summary from being
         // queued again on every OnGUI call during the delay.
-        if (enemiesKilled >= enemiesInWave && waveComplete == false && IsInvoking("SortArrayThing") == false) //Go to shop when all enemies are killed
+        if (enemiesKilled >= enemiesInWave && waveComplete == false && IsInvoking("CompleteWave") == false) //Go to shop when all enemies are killed
         {
-            Invoke("SortArrayThing", 2);
+            Invoke("CompleteWave", 2);
         }
         // With 20 enemies, the arrows turn on once 10 or fewer remain. Enemies spawned later in
         // the same wave do not get their arrow enabled here.
         if (lastTen == false && (enemiesInWave - enemiesKilled) <= 10) //Compare all enemies killed to set wave size and check how many more enemies left
         {
             lastTen = true;
-            foreach (Enemies enemies in FindObjectsOfType<Enemies>()) //Enabling enemy positional markers
+            foreach (Enemies enemy in FindObjectsOfType<Enemies>()) //Enabling enemy positional markers
             {
-                (enemies).arrow.SetActive(true);
+                enemy.arrow.SetActive(true);
             }
         }
         if (waveComplete == false) //Prints GUI when wave is still going
@@ -156,14 +156,14 @@ public class Spawner : MonoBehaviour
             // for their widths.
             GUILayout.Box("", "Kills", GUILayout.Width(Screen.width / 5.7f), GUILayout.Height(Screen.width / 5.7f / 5.105f));
 
-            foreach (EnemyKills enemies in enemyKills)
+            foreach (EnemyKills kills in enemyKills)
             {
-                if (enemies.amountKilled > 0)
-                    GUILayout.Label("" + enemies.enemyName + " bugs: " + enemies.amountKilled);
+                if (kills.amountKilled > 0)
+                    GUILayout.Label("" + kills.enemyName + " bugs: " + kills.amountKilled);
             }
             GUILayout.Space(Screen.height / 40);
             GUILayout.Box("", "Losses", GUILayout.Width(Screen.width / 5.7f / 5.105f * 7.159f), GUILayout.Height(Screen.width / 5.7f / 5.105f));
-            // databaseItems is null until SortArrayThing runs. That is why the summary is only
+            // databaseItems is null until CompleteWave runs. That is why the summary is only
             // drawn after waveComplete is set.
             for (int i = 0; i < databaseItems.Count; i++)
             {
@@ -193,7 +193,7 @@ public class Spawner : MonoBehaviour
     /// Builds the lists in the order structure, soldier, turret, weapon, consumable before setting
     /// waveComplete, so the summary loop never sees a null list.
     /// </summary>
-    void SortArrayThing() //Set shop items
+    void CompleteWave() //Set shop items
     {
         databaseItems = new List<ItemInfo[]>();
         databaseItems.Add(itemDatabase.shopStructureList);
@@ -212,9 +212,9 @@ public class Spawner : MonoBehaviour
         currentWave++;
         enemiesSpawned = 0;
         enemiesKilled = 0;
-        foreach (EnemyKills enemies in enemyKills) //Reset amount killed per enemy
+        foreach (EnemyKills kills in enemyKills) //Reset amount killed per enemy
         {
-            enemies.amountKilled = 0;
+            kills.amountKilled = 0;
         }
         playerBuilder[0].SetActive(false);
         playerBuilder[1].SetActive(true);
