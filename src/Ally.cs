@@ -244,13 +244,13 @@ public class Ally : Entity
     }
 
 
-    public float Direction(Vector3 tran, Transform boi)
+    public float Direction(Vector3 targetPosition, Transform viewer)
     {
-        // Cosine of the angle between boi's forward and the direction to tran: 1 ahead, 0
-        // sideways, -1 behind.
-        Vector3 targetDirection = (tran - boi.position).normalized;
+        // Cosine of the angle between viewer's forward and the direction to targetPosition: 1
+        // ahead, 0 sideways, -1 behind.
+        Vector3 targetDirection = (targetPosition - viewer.position).normalized;
 
-        float dotProduct = Vector3.Dot(targetDirection, boi.forward);
+        float dotProduct = Vector3.Dot(targetDirection, viewer.forward);
 
         return dotProduct;
     }

@@ -682,12 +682,12 @@ public class BuildPhase : MonoBehaviour
 	/// The structure must be a direct child of its GridPiece. The price is added as given, so any
 	/// damage discount is applied by the caller.
 	/// </summary>
-	void SellItem(Structure ite, int priceToSell)
+	void SellItem(Structure item, int priceToSell)
 	{
 		ShopPhase.dosh += priceToSell;
-		ite.transform.parent.GetComponent<GridPiece>().taken = false;
-		ite.transform.parent.GetComponent<GridPiece>().SetMaterial();
-		Destroy(ite.gameObject);
+		item.transform.parent.GetComponent<GridPiece>().taken = false;
+		item.transform.parent.GetComponent<GridPiece>().SetMaterial();
+		Destroy(item.gameObject);
 	}
 	void RepairItem(Structure itemToRepair)
 	{

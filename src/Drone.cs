@@ -131,11 +131,11 @@ public class Drone : MonoBehaviour
     }
 
 
-    public float Direction(Vector3 tran, Transform boi)
+    public float Direction(Vector3 targetPosition, Transform viewer)
     {
-        Vector3 targetDirection = (tran - boi.position).normalized;
+        Vector3 targetDirection = (targetPosition - viewer.position).normalized;
 
-        float dotProduct = Vector3.Dot(targetDirection, boi.forward);
+        float dotProduct = Vector3.Dot(targetDirection, viewer.forward);
 
         return dotProduct;
     }

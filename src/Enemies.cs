@@ -128,25 +128,25 @@ public class Enemies : Entity {
 
 		}
 		}
-	public float Direction(Vector3 tran)
+	public float Direction(Vector3 targetPosition)
 	{
-		Vector3 targetDirection = (tran - transform.position).normalized;
+		Vector3 targetDirection = (targetPosition - transform.position).normalized;
 
 		float dotProduct = Vector3.Dot (targetDirection, transform.forward);
 
 		return dotProduct;
 	}
 		
-    float GetDistance(Transform tran)
+    float GetDistance(Transform target)
     {
-		float distance = Vector3.Distance (tran.position, transform.position);
+		float distance = Vector3.Distance (target.position, transform.position);
         return distance;
     }
 
     /// <summary>
     /// -1 when position is to the left, 1 to the right, 0 straight ahead or behind.
     /// </summary>
-    float AngleBoi(Vector3 position)
+    float SideOf(Vector3 position)
     {
         Vector3 targetDir = transform.InverseTransformPoint(position);
         if (targetDir.x < 0)

@@ -112,12 +112,12 @@ public class FadeGUI : MonoBehaviour
 			GUI.DrawTexture (new Rect (Screen.width / 6, Screen.height / 2 - ((Screen.width / 1.5f) / (16f / 9f)) / 2, Screen.width / 1.5f, (Screen.width / 1.5f) / (16f / 9f)), help);
 		}
 	}
-	public IEnumerator LoadLevelWithRealProgress (string scon)
+	public IEnumerator LoadLevelWithRealProgress (string levelName)
 	{
 		loading = true;
 		// Brief delay lets the loading overlay appear before loading work begins.
 		yield return new WaitForSeconds (0.25f);
-		ao = SceneManager.LoadSceneAsync(scon);
+		ao = SceneManager.LoadSceneAsync(levelName);
 		// Activation is held back so the bar can show progress; Unity stops reporting at 0.9 until
 		// activation is allowed.
 		ao.allowSceneActivation = false;

@@ -62,7 +62,7 @@ public class SavingData : MonoBehaviour
 
     }
 
-    public void Save(string boi)
+    public void Save(string fileName)
     {
         for (int i = 0; i < gridPieces.Length; i++)
         {
@@ -160,7 +160,7 @@ public class SavingData : MonoBehaviour
         }
 
         // FileMode.Create overwrites any earlier save of the same name.
-        FileStream file = File.Open(Application.persistentDataPath + boi, FileMode.Create);
+        FileStream file = File.Open(Application.persistentDataPath + fileName, FileMode.Create);
 
         PlayerData data = new PlayerData();
 
@@ -186,9 +186,9 @@ public class SavingData : MonoBehaviour
         writer.Close();
     }
 
-    public void Load(string boi)
+    public void Load(string fileName)
     {
-        if (File.Exists(Application.persistentDataPath + boi))
+        if (File.Exists(Application.persistentDataPath + fileName))
         {
             // The old board is cleared and every piece marked free first, because the rebuild
             // below only places a wall on a piece that is not taken. Destroy only acts at the end
@@ -205,7 +205,7 @@ public class SavingData : MonoBehaviour
                 gridPiece.SetMaterial();
             }
 
-            FileStream file = File.Open(Application.persistentDataPath + boi, FileMode.Open);
+            FileStream file = File.Open(Application.persistentDataPath + fileName, FileMode.Open);
             StreamReader reader = new StreamReader(file);
 
             PlayerData data = JsonUtility.FromJson<PlayerData>(reader.ReadToEnd());

@@ -77,13 +77,13 @@ public class Turret : MonoBehaviour
         }
     }
     /// <summary>
-    /// Returns the cosine of the angle between boi's forward and the direction to tran: 1 means
-    /// straight ahead, 0 means sideways, and negative means behind.
+    /// Returns the cosine of the angle between viewer's forward and the direction to
+    /// targetPosition: 1 means straight ahead, 0 means sideways, and negative means behind.
     /// </summary>
-    public float Direction(Vector3 tran, Transform boi) //Compare fired direction
+    public float Direction(Vector3 targetPosition, Transform viewer) //Compare fired direction
     {
-        Vector3 toOther = (tran - boi.position).normalized;
-        float dotAngle = Vector3.Dot(toOther, boi.forward);
+        Vector3 toOther = (targetPosition - viewer.position).normalized;
+        float dotAngle = Vector3.Dot(toOther, viewer.forward);
         return dotAngle;
     }
     void LookAtTarget() //Look at target
