@@ -75,11 +75,11 @@ public class Ally : Entity
     {
         // Velocity projected onto the body's axes drives the blend; moving straight ahead at 15
         // gives Side 0 and Forward 15. Uses agent, so it must exist whenever moveSpeed is above 0.
-        float HorizontalAngle = Vector3.Dot(transform.right, agent.velocity);
-        float forwardAngle = Vector3.Dot(transform.forward, agent.velocity);
+        float sideVelocity = Vector3.Dot(transform.right, agent.velocity);
+        float forwardVelocity = Vector3.Dot(transform.forward, agent.velocity);
 
-        animator.SetFloat("Side", HorizontalAngle);
-        animator.SetFloat("Forward", forwardAngle);
+        animator.SetFloat("Side", sideVelocity);
+        animator.SetFloat("Forward", forwardVelocity);
     }
 
     
@@ -146,10 +146,10 @@ public class Ally : Entity
     void LookAtTarget()
     {
         //look at something based on current position
-        Vector3 distance = new Vector3(attackTarget.position.x, attackTarget.position.y + (attackTarget.localScale.y / 2), attackTarget.position.z);
+        Vector3 targetBody = new Vector3(attackTarget.position.x, attackTarget.position.y + (attackTarget.localScale.y / 2), attackTarget.position.z);
         // Aims from 4 units above the feet toward the target's mid-height, so the pitch reflects
         // that height difference.
-        targetRotation = Quaternion.LookRotation(distance - (transform.position + (Vector3.up * 4)));
+        targetRotation = Quaternion.LookRotation(targetBody - (transform.position + (Vector3.up * 4)));
         // Only yaw turns the body, at up to 180 degrees per second; pitch goes to the spine.
         transform.eulerAngles = Vector3.up * Mathf.MoveTowardsAngle(transform.eulerAngles.y, targetRotation.eulerAngles.y, 180 * Time.deltaTime);
         //so the guns don't point at the sky or the ground when it tries to fire

@@ -72,8 +72,8 @@ public class Drone : MonoBehaviour
     void LookAtTarget()
     {
         //look at something based on current position
-        Vector3 distance = new Vector3(attackTarget.position.x, attackTarget.position.y + (attackTarget.localScale.y / 2), attackTarget.position.z);
-        targetRotation = Quaternion.LookRotation(distance - transform.position);
+        Vector3 targetBody = new Vector3(attackTarget.position.x, attackTarget.position.y + (attackTarget.localScale.y / 2), attackTarget.position.z);
+        targetRotation = Quaternion.LookRotation(targetBody - transform.position);
         // Vector3.Lerp clamps t to 1, so at 60 fps (t = 3) the drone snaps to the target rotation;
         // it only eases above 180 fps.
         transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, targetRotation.eulerAngles, 180 * Time.deltaTime);

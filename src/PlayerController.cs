@@ -91,7 +91,7 @@ public class PlayerController : Entity
     private Rect meleeRect;
     private Rect grenadeRect;
 
-    private float xMovPercent;
+    private float xMovePercent;
     private float yMovePercent;
 
     #region GUI
@@ -107,7 +107,7 @@ public class PlayerController : Entity
     /// These field initialisers read Screen size when the component is created, so they will not
     /// follow a later change in resolution.
     /// </summary>
-    private float healthBarheight = Screen.height / 4.3357143f;
+    private float healthBarHeight = Screen.height / 4.3357143f;
     private float maxHealthBarLength = Screen.width / 4.007843f;
     private float healthBarLength;
 
@@ -208,15 +208,15 @@ public class PlayerController : Entity
             // Each bar is drawn inside a small rotation about its own pivot so that it follows the
             // helmet curve. The matching negative rotation straight after undoes the GUI matrix
             // before the next element is drawn.
-            GUIUtility.RotateAroundPivot(4.5f, new Vector2(Screen.width - (Screen.width / 4.137652f), Screen.height - healthBarheight));
+            GUIUtility.RotateAroundPivot(4.5f, new Vector2(Screen.width - (Screen.width / 4.137652f), Screen.height - healthBarHeight));
             // The right-hand bar has a negative width, so it grows leftward from its outer edge
             // and mirrors the left one.
-            GUI.Box(new Rect((Screen.width - (Screen.width / 4.137652f)) + maxHealthBarLength, (Screen.height - healthBarheight), -healthBarLength, Screen.height / 11.673077f), string.Empty, "Health");
-            GUIUtility.RotateAroundPivot(-4.5f, new Vector2(Screen.width - (Screen.width / 4.137652f), Screen.height - healthBarheight));
+            GUI.Box(new Rect((Screen.width - (Screen.width / 4.137652f)) + maxHealthBarLength, (Screen.height - healthBarHeight), -healthBarLength, Screen.height / 11.673077f), string.Empty, "Health");
+            GUIUtility.RotateAroundPivot(-4.5f, new Vector2(Screen.width - (Screen.width / 4.137652f), Screen.height - healthBarHeight));
 
-            GUIUtility.RotateAroundPivot(-4.5f, new Vector2(Screen.width / 4.137652f, Screen.height - healthBarheight));
-            GUI.Box(new Rect((Screen.width / 4.137652f) - maxHealthBarLength, (Screen.height - healthBarheight), healthBarLength, Screen.height / 11.673077f), string.Empty, "Health");
-            GUIUtility.RotateAroundPivot(4.5f, new Vector2(Screen.width / 4.137652f, Screen.height - healthBarheight));
+            GUIUtility.RotateAroundPivot(-4.5f, new Vector2(Screen.width / 4.137652f, Screen.height - healthBarHeight));
+            GUI.Box(new Rect((Screen.width / 4.137652f) - maxHealthBarLength, (Screen.height - healthBarHeight), healthBarLength, Screen.height / 11.673077f), string.Empty, "Health");
+            GUIUtility.RotateAroundPivot(4.5f, new Vector2(Screen.width / 4.137652f, Screen.height - healthBarHeight));
 
             GUIUtility.RotateAroundPivot(4.25f, new Vector2(Screen.width - (Screen.width / 4.258333f), Screen.height - shieldHeight));
             GUI.Box(new Rect((Screen.width - (Screen.width / 4.258333f)) + maxShieldLength, (Screen.height - shieldHeight), -shieldLength, Screen.height / 40.466667f), string.Empty, "Shield");
@@ -667,16 +667,16 @@ public class PlayerController : Entity
                     // and the knob 50 px right of centre, the result is 50 / 100 = 0.5. When the
                     // knob sits exactly on the centre, this divides by zero and yields a signed
                     // zero or NaN.
-                    xMovPercent = 100 / -((((analogueSize / 2)) / (xMovePosTemp - xMovePos))) / 100;
+                    xMovePercent = 100 / -((((analogueSize / 2)) / (xMovePosTemp - xMovePos))) / 100;
                     // Screen-space y grows downward in yMovePos, so the knob above centre gives a
                     // positive, forward value, the same way as x.
                     yMovePercent = 100 / (((analogueSize / 2)) / (yMovePosTemp - yMovePos)) / 100;
 
                     // A dead zone of 20% of the radius. Smaller offsets give no strafe, so a
                     // resting thumb does not drift.
-                    if (xMovPercent < -0.2f || xMovPercent > 0.2f)
+                    if (xMovePercent < -0.2f || xMovePercent > 0.2f)
                     {
-                        sideSpeed = (xMovPercent * moveSpeed);
+                        sideSpeed = (xMovePercent * moveSpeed);
                     }
 
                     else
@@ -780,7 +780,7 @@ public class PlayerController : Entity
 
                 // The percents range from -1 to 1 after the clamp; a stick pushed fully into a
                 // corner is slowed so that diagonal movement is no faster than straight movement.
-                motion *= (Mathf.Abs(xMovPercent) == 1 && Mathf.Abs(yMovePercent) == 1) ? .7f : 1;
+                motion *= (Mathf.Abs(xMovePercent) == 1 && Mathf.Abs(yMovePercent) == 1) ? .7f : 1;
 
                 if (!flying)
                 {

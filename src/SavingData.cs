@@ -84,9 +84,9 @@ public class SavingData : MonoBehaviour
                 // the same test.
                 if(!wallsOnGrid[i].Contains("Van"))
                 {
-                    WallData wD = new WallData();
-                    wD.troopsInSlots = new string[gridPieces[i].GetComponentInChildren<Structure>().troopPositions.Length];
-                    wD.turretsInSlots = new string[gridPieces[i].GetComponentInChildren<Structure>().turretPositions.Length];
+                    WallData wallData = new WallData();
+                    wallData.troopsInSlots = new string[gridPieces[i].GetComponentInChildren<Structure>().troopPositions.Length];
+                    wallData.turretsInSlots = new string[gridPieces[i].GetComponentInChildren<Structure>().turretPositions.Length];
 
                     // Slot index t is kept as is so Load can refill the same slot; unfilled slots
                     // stay null.
@@ -94,11 +94,11 @@ public class SavingData : MonoBehaviour
                     {
                         if(gridPieces[i].GetComponentInChildren<Structure>().troopPositions[t].taken)
                         {
-                            wD.troopsInSlots[t] = gridPieces[i].GetComponentInChildren<Structure>().troopPositions[t].transform.GetChild(0).name;
+                            wallData.troopsInSlots[t] = gridPieces[i].GetComponentInChildren<Structure>().troopPositions[t].transform.GetChild(0).name;
 
-                            if (wD.troopsInSlots[t].Contains("(Clone)"))
+                            if (wallData.troopsInSlots[t].Contains("(Clone)"))
                             {
-                                wD.troopsInSlots[t] = wD.troopsInSlots[t].Substring(0, wD.troopsInSlots[t].Length - 7);
+                                wallData.troopsInSlots[t] = wallData.troopsInSlots[t].Substring(0, wallData.troopsInSlots[t].Length - 7);
                             }
                         }
                     }
@@ -107,17 +107,17 @@ public class SavingData : MonoBehaviour
                     {
                         if (gridPieces[i].GetComponentInChildren<Structure>().turretPositions[t].taken)
                         {
-                            wD.turretsInSlots[t] = gridPieces[i].GetComponentInChildren<Structure>().turretPositions[t].transform.GetChild(0).name;
+                            wallData.turretsInSlots[t] = gridPieces[i].GetComponentInChildren<Structure>().turretPositions[t].transform.GetChild(0).name;
 
-                            if (wD.turretsInSlots[t].Contains("(Clone)"))
+                            if (wallData.turretsInSlots[t].Contains("(Clone)"))
                             {
-                                wD.turretsInSlots[t] = wD.turretsInSlots[t].Substring(0, wD.turretsInSlots[t].Length - 7);
+                                wallData.turretsInSlots[t] = wallData.turretsInSlots[t].Substring(0, wallData.turretsInSlots[t].Length - 7);
                             }
 
                         }
                     }
 
-                    wallInfo[i] = wD;
+                    wallInfo[i] = wallData;
 
                 }
             }
