@@ -162,7 +162,7 @@ public class BuildPhase : MonoBehaviour
 			{
 				if(hit.collider.GetComponent<GridPiece>() && !hit.collider.GetComponent<GridPiece>().taken)
 				{
-					GameObject placedItem = Instantiate(itemToPlace.itemPrefab, hit.collider.transform.position, Quaternion.identity) as GameObject;
+					GameObject placedItem = Instantiate(itemToPlace.itemPrefab, hit.collider.transform.position, Quaternion.identity);
 					// The item is parented to its slot; SellItem and Refuse find the GridPiece
 					// through transform.parent.
 					placedItem.transform.parent = hit.collider.transform;

@@ -92,8 +92,7 @@ public class Enemies : Entity {
 		if (GetDistance (attackTarget) <= attackRange && !dead) 
 		{
 			
-			Vector3 targDir = new Vector3 (attackTarget.position.x, attackTarget.position.y, attackTarget.position.z);
-			targetRotation = Quaternion.LookRotation (targDir - new Vector3(transform.position.x, transform.position.y, transform.position.z));
+			targetRotation = Quaternion.LookRotation (attackTarget.position - transform.position);
 			// Turns only about the vertical axis, at up to 360 degrees per second.
 			transform.eulerAngles = Vector3.up * Mathf.MoveTowardsAngle (transform.eulerAngles.y, targetRotation.eulerAngles.y, 360 * Time.deltaTime);
 			if(enemyType == EnemyType.Warrior || enemyType == EnemyType.Spider)
@@ -139,8 +138,7 @@ public class Enemies : Entity {
 		
     float GetDistance(Transform target)
     {
-		float distance = Vector3.Distance (target.position, transform.position);
-        return distance;
+		return Vector3.Distance (target.position, transform.position);
     }
 
     /// <summary>

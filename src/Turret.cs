@@ -44,11 +44,11 @@ public class Turret : MonoBehaviour
         if (canSeeTarget)
         {
             LookAtTarget();
-            if (Vector3.Distance(attackTarget.position, this.transform.position) < attackRange)
+            if (Vector3.Distance(attackTarget.position, transform.position) < attackRange)
             {
                 // A dot product above 0.6 means the target lies within roughly 53 degrees of the
                 // turret's forward direction.
-                if (attackTarget != null && Direction(attackTarget.position, this.transform) > 0.6f) //Fire if certain angle is in that level, do effects otherwise
+                if (attackTarget != null && Direction(attackTarget.position, transform) > 0.6f) //Fire if certain angle is in that level, do effects otherwise
                 {
                     if (turretType == TurretType.Normal)
                     {
@@ -135,11 +135,11 @@ public class Turret : MonoBehaviour
         }
         RaycastHit hit;
         bool result = false;
-        Debug.DrawRay(this.transform.position,
-            (attackTarget.position + (Vector3.up*attackTarget.localScale.y/2) - this.transform.position) * attackRange,
+        Debug.DrawRay(transform.position,
+            (attackTarget.position + (Vector3.up*attackTarget.localScale.y/2) - transform.position) * attackRange,
             Color.red);
-        if (Physics.Raycast(this.transform.position,
-            attackTarget.position + (Vector3.up * attackTarget.localScale.y / 2) - this.transform.position, out hit, attackRange, mask))
+        if (Physics.Raycast(transform.position,
+            attackTarget.position + (Vector3.up * attackTarget.localScale.y / 2) - transform.position, out hit, attackRange, mask))
         {
             // Compares against the hit's root, so the target must be a root transform for a hit on
             // its collider to count.
@@ -152,8 +152,7 @@ public class Turret : MonoBehaviour
     }
     GameObject ClosestEnemy(string find)
     {
-        GameObject[] gos;
-        gos = GameObject.FindGameObjectsWithTag(find);
+        GameObject[] gos = GameObject.FindGameObjectsWithTag(find);
         GameObject closest = null;
         float distance = Mathf.Infinity;
         Vector3 position = transform.position;
@@ -164,7 +163,7 @@ public class Turret : MonoBehaviour
             // Direction is measured from the parent, which stays still while the turret rotates,
             // so candidates must lie in front of the mount. This throws if the turret has no
             // parent.
-            if (curDistance < distance && Direction(go.transform.position, this.transform.parent) > 0.1f)
+            if (curDistance < distance && Direction(go.transform.position, transform.parent) > 0.1f)
             {
                 closest = go;
                 distance = curDistance;
